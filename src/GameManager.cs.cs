@@ -534,7 +534,7 @@ public class GameManager : MonoBehaviour {
 		}
 		else if(_TimerCurrent == 0) {
 			TimerEnd ();
-		} else if(_oldval >= 7 && _TimerCurrent <= 7) {
+		} else if(_oldval > 7 && _TimerCurrent <= 7) {
 			TimerChange ();
 		}
 	}
