@@ -213,7 +213,7 @@ namespace UnityEngine {
 			}
 		}
 
-		public static void Frame ()
+		static void Frame ()
 		{
 			_Frame++;
 			Time.deltaTime = Step;
