@@ -108,6 +108,8 @@ public class UIImageAlphaFade : MonoBehaviour {
 
 	public void Show ()
 	{
+		// Start may not have run yet, so the image is fetched here as well.
+		_Img = GetComponent<Image>();
 		_Alpha = _AlphaMax;
 		ApplyAlpha ();
 	}

@@ -257,6 +257,14 @@ public class GameTests
 		PlayerLoop.Run(1);
 		Assert.Equal(0, fade.CurrentAlpha());
 		Assert.False(fade.IsShowing());
+
+		// Shown right after it is made, before its Start has run.
+		fade = new GameObject("Fade").AddComponent<UIImageAlphaFade>();
+		fade.gameObject.AddComponent<Image>();
+		fade.ShowAndFadeOut();
+		Assert.Equal(0.7F, fade.GetComponent<Image>().color.a);
+		PlayerLoop.Run(1);
+		Assert.Equal(0, fade.GetComponent<Image>().color.a);
 	}
 
 	[Fact]
