@@ -10,7 +10,8 @@ public class UIImagePulse : MonoBehaviour {
 	private bool _IsTimer;
 	private float _Timer;
 
-	void Start ()
+	// Awake, not Start, so that the scales are set before a StartPulse that comes ahead of Start.
+	void Awake ()
 	{
 		_ScaleDefault = transform.localScale;
 		// 10% larger on every axis. For example, a scale of 1 becomes 1.1.

@@ -122,6 +122,10 @@ namespace UnityEngine {
 			Component c = (Component) Activator.CreateInstance(_type);
 			c.gameObject = this;
 			_Components.Add(c);
+			// The engine wakes a behaviour at once when it is added to an active object.
+			if (activeInHierarchy) {
+				(c as MonoBehaviour)?.Call("Awake");
+			}
 			return c;
 		}
 
@@ -180,7 +184,7 @@ namespace UnityEngine {
 			PlayerLoop._Invokes.Add((this, _method, Time.time + _delay));
 		}
 
-		// The engine calls Start, Update and Invoke's targets by name, private or not.
+		// The engine calls Awake, Start, Update and Invoke's targets by name, private or not.
 		internal void Call (string _method)
 		{
 			GetType().GetMethod(_method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);

@@ -288,6 +288,13 @@ public class GameTests
 		Assert.Equal(1.1F, Scale("logo_obleria"));
 		PlayerLoop.Run(0.25F);
 		Assert.Equal(1, Scale("logo_obleria"));
+
+		// Pulsed right after it is made, before its Start has run.
+		pulse = new GameObject("Pulse").AddComponent<UIImagePulse>();
+		pulse.StartPulse();
+		Assert.Equal(1.1F, pulse.transform.localScale.x);
+		PlayerLoop.Run(0.25F);
+		Assert.Equal(1, pulse.transform.localScale.x);
 	}
 
 	[Fact]
