@@ -289,7 +289,7 @@ public class GameTests
 		PlayerLoop.Run(0.25F);
 		Assert.Equal(1, Scale("logo_obleria"));
 
-		// Pulsed right after it is made, before its Start has run.
+		// Pulsed right after it is made, before any frame has run.
 		pulse = new GameObject("Pulse").AddComponent<UIImagePulse>();
 		pulse.StartPulse();
 		Assert.Equal(1.1F, pulse.transform.localScale.x);
