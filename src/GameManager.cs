@@ -83,7 +83,7 @@ public class GameManager : MonoBehaviour {
 	void Start ()
 	{
 		// Keeps the device screen from dimming while a countdown is on display.
-		Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		PanelShowInitialize ();
 	}
