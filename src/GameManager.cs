@@ -338,19 +338,19 @@ public class GameManager : MonoBehaviour {
 		_PanelVariableButton.SetActive (false);
 	}
 
-	void SetPulse (int _int)
+	void SetPulse (int _pulse)
 	{
 		_PulseOne.SetActive (false);
 		_PulseTwo.SetActive (false);
 		_PulseFlat.SetActive (false);
 
-		if (_int == 1) {
+		if (_pulse == 1) {
 			_PulseOne.SetActive (true);
 		}
-		else if (_int == 2) {
+		else if (_pulse == 2) {
 			_PulseTwo.SetActive (true);
 		}
-		else if (_int == 3) {
+		else if (_pulse == 3) {
 			_PulseFlat.SetActive (true);
 		}
 	}
@@ -416,8 +416,8 @@ public class GameManager : MonoBehaviour {
 			bool state = false;
 			// _TimerCurrent must hold a whole number here. For example, 45f prints "45", and a
 			// fractional value would make Parse throw.
-			int a = int.Parse (_TimerCurrent.ToString ());
-			if (s == a ) {
+			int current = int.Parse (_TimerCurrent.ToString ());
+			if (s == current ) {
 				state = true;
 			}
 			obj.enabled = state;
@@ -428,16 +428,15 @@ public class GameManager : MonoBehaviour {
 	{
 		// Rounding up means 44.2 shows ":45", and ":00" appears only at exactly zero. Single
 		// digits pad, so 7 gives ":07".
-		int _int = Mathf.CeilToInt(_TimerCurrent);
-		string s = _int.ToString ();
-		_TextCountdown.text = ":" + s.PadLeft (2, '0');
+		int _seconds = Mathf.CeilToInt(_TimerCurrent);
+		_TextCountdown.text = ":" + _seconds.ToString ().PadLeft (2, '0');
 
 		// One beat each time the shown second changes above 7. At 7 and below the alarm sound
 		// takes over.
-		if ( _IsTimerRunning && _TimerCurrent > 7 && _int != _TimerCeil )
+		if ( _IsTimerRunning && _TimerCurrent > 7 && _seconds != _TimerCeil )
 		{
 			SoundPlay ("heart-beat-halfsec");
-			_TimerCeil = _int;
+			_TimerCeil = _seconds;
 		}
 	}
 
